@@ -15,27 +15,27 @@ public class VisitorApplicationAutoMapperProfile:Profile
     public VisitorApplicationAutoMapperProfile()
     {
         CreateMap<VisitorArea, VisitorAreaDto>();
-        // MemberList.Destination makes validation fail if any VisitorArea member is left without a
-        // source.
-        CreateMap<CreateUpdateVisitorAreaDto, VisitorArea>(MemberList.Destination);
+        // MemberList.Source makes validation fail if any input member has no VisitorArea member to
+        // go to.
+        CreateMap<CreateUpdateVisitorAreaDto, VisitorArea>(MemberList.Source);
 
         CreateMap<VisitorDoor, VisitorDoorDto>();
-        CreateMap<CreateVisitorDoorDto, VisitorDoor>(MemberList.Destination);
-        CreateMap<UpdateVisitorDoorDto, VisitorDoor>(MemberList.Destination);
+        CreateMap<CreateVisitorDoorDto, VisitorDoor>(MemberList.Source);
+        CreateMap<UpdateVisitorDoorDto, VisitorDoor>(MemberList.Source);
 
 
         CreateMap<VisitorAreaManager, VisitorAreaManagerDto>();
-        CreateMap<CreateVisitorAreaManagerDto, VisitorAreaManager>(MemberList.Destination);
-        CreateMap<UpdateVisitorAreaManagerDto, VisitorAreaManager>(MemberList.Destination);
+        CreateMap<CreateVisitorAreaManagerDto, VisitorAreaManager>(MemberList.Source);
+        CreateMap<UpdateVisitorAreaManagerDto, VisitorAreaManager>(MemberList.Source);
 
         CreateMap<VisitorRecord, VisitorRecordDto>();
         // RecordTime is always stamped with the local time on create, whatever the client sends.
-        CreateMap<CreateVisitorRecordDto, VisitorRecord>(MemberList.Destination)
+        CreateMap<CreateVisitorRecordDto, VisitorRecord>(MemberList.Source)
             .ForMember(_=>_.RecordTime, opts =>
             {
                 opts.MapFrom(src => DateTime.Now); // 使用当前的日期和时间
             });
-        CreateMap<UpdateVisitorRecordDto, VisitorRecord>(MemberList.Destination)
+        CreateMap<UpdateVisitorRecordDto, VisitorRecord>(MemberList.Source)
             .ForSourceMember(_ => _.CheckState, opts =>
             {
                 // CheckState is exempt from source validation, so it may have no matching
@@ -47,7 +47,7 @@ public class VisitorApplicationAutoMapperProfile:Profile
                 // CheckTime is overwritten with the local time on every update.
                 opts.MapFrom((s, d) => DateTime.Now); // 使用当前的日期和时间
             });
-        CreateMap<CheckVisitorRecordDto, VisitorRecord>(MemberList.Destination)
+        CreateMap<CheckVisitorRecordDto, VisitorRecord>(MemberList.Source)
             .ForMember(_ => _.CheckTime, opts =>
             {
                 // Checking a record restamps CheckTime with the local time.

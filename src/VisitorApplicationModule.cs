@@ -21,8 +21,8 @@ public class VisitorApplicationModule : AbpModule
     {
         context.Services.AddAutoMapperObjectMapper<VisitorApplicationModule>();
 
-        // validate: true asserts all maps in this assembly when the maps are built, so an unmapped
-        // destination member throws rather than staying default.
+        // validate: true asserts all maps in this assembly when the maps are built, so an input member
+        // with nowhere to go throws rather than being dropped.
         Configure<AbpAutoMapperOptions>(options => { options.AddMaps<VisitorApplicationModule>(validate: true); });
     }
 }

@@ -10,7 +10,6 @@ using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Identity;
-using Volo.Abp.Security.Encryption;
 
 namespace Zalvotia.Ics.Visitor.Infos
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Zalvotia.Ics.Visitor.Infos;
-using Zalvotia.Ics.Visitor.Permissions;
 using Zalvotia.Ics.Visitor.Records.Dtos;
 using Zalvotia.Ics.MessageCenter.Records.Etos;
 
