@@ -8,8 +8,10 @@ var builder = WebApplication.CreateBuilder(args);
 var abp = await builder.Services.AddApplicationAsync<VisitorHttpApiHostModule>();
 var app = builder.Build();
 await abp.InitializeAsync(app.Services);
-using var scope = app.Services.CreateScope();
-scope.ServiceProvider.GetRequiredService<VisitorDbContext>().Database.EnsureCreated();
+using (var scope = app.Services.CreateScope())
+{
+    scope.ServiceProvider.GetRequiredService<VisitorDbContext>().Database.EnsureCreated();
+}
 app.MapControllers();
 app.Run();
 
