@@ -81,7 +81,6 @@ namespace Volo.Abp.Application.Services
         protected virtual Task<List<TGetOutputDto>> MapToGetListOutputDtosAsync(List<TEntity> entities) =>
             Task.FromResult(ObjectMapper.Map<List<TEntity>, List<TGetOutputDto>>(entities));
 
-        // The repository, once a policy that is set finds a signed-in user.
         private IRepository<TEntity, TKey> Authorized(string policyName) =>
             policyName == null || CurrentUser.Id != null ? repository : throw new Authorization.AbpAuthorizationException($"Sign in for {policyName}.");
     }

@@ -31,7 +31,7 @@ public class AppServiceControllerFeatureProvider(IServiceCollection services) : 
 {
     public void PopulateFeature(IEnumerable<ApplicationPart> parts, ControllerFeature feature)
     {
-        foreach (var type in services.Select(d => d.ServiceType).Where(t => !t.IsAbstract && t.IsAssignableTo(typeof(IApplicationService))).Distinct())
+        foreach (var type in services.Select(d => d.ServiceType).Where(t => !t.IsAbstract && t.IsAssignableTo(typeof(IApplicationService))))
         {
             feature.Controllers.Add(type.GetTypeInfo());
         }

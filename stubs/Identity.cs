@@ -27,7 +27,7 @@ namespace Volo.Abp.Identity
 
         public Task<List<IdentityUser>> GetListAsync(int maxResultCount) => Task.FromResult(Users.Take(maxResultCount).ToList());
 
-        public Task<IdentityUser> GetAsync(Guid id, bool includeDetails = true) =>
+        public Task<IdentityUser> GetAsync(Guid id, bool includeDetails) =>
             Task.FromResult(Users.Find(u => u.Id == id) ?? throw new EntityNotFoundException(typeof(IdentityUser), id));
     }
 

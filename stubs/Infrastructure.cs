@@ -1,5 +1,5 @@
 // Stand-in for ABP's JSON, authorization, current user (header X-User-Id) and distributed event bus, which logs
-// each event in place of the message broker and the message centre that sends WeChat template messages.
+// each event in place of the broker and the centre that sends WeChat template messages.
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Json;
 

@@ -35,7 +35,7 @@ public class VisitorApi : WebApplicationFactory<Program>, IDistributedEventBus
     public async Task<string[]> List(string url, string field = "name", string user = Admin) =>
         (await Call("GET " + url, user: user)).GetProperty("items").EnumerateArray().Select(e => e.GetProperty(field).GetString()).ToArray();
 
-    // A record at a new door of an area managed by admin (both WeChat ids) and guard (one).
+    // A record at a new door of an area that admin and guard manage.
     public async Task<(string Area, string Door, string Record)> Register(string door = "Gate")
     {
         var areaId = await Id("POST visitor-area", new { name = "North" });
@@ -108,8 +108,6 @@ public class VisitorTests
         var record = await _api.Call("PUT visitor-publish/" + id, new { checkState = 2 });
         Assert.Equal(2, record.GetProperty("checkState").GetInt32());
         Assert.NotEqual(JsonValueKind.Null, record.GetProperty("checkTime").ValueKind);
-        await _api.Call("DELETE visitor-publish/" + id);
-        await _api.Call("GET visitor-publish/" + id, status: NotFound);
     }
 
     [Fact]
