@@ -84,13 +84,13 @@ public class VisitorTests
     }
 
     [Fact]
-    public async Task A_record_is_stamped_now_and_sent_to_managers_with_both_weixin_ids()
+    public async Task A_record_is_stamped_now_and_sent_to_the_area_managers()
     {
         var (_, _, id) = await _api.Register();
-        Assert.NotEqual(2000, (await _api.Call("GET visitor-publish/" + id)).GetProperty("recordTime").GetDateTime().Year);
-        var message = Assert.IsType<WeixinTemplateMessageEto>(Assert.Single(_api.Events));
-        Assert.Equal("o-admin-openid", message.OpenId);
-        Assert.EndsWith(id, message.TargetUrl);
+        var messages = _api.Events.Cast<WeixinTemplateMessageEto>().ToList();
+        Assert.Equal(["o-admin-openid", "o-guard-openid"], messages.Select(m => m.OpenId));
+        Assert.EndsWith(id, messages[0].TargetUrl);
+        Assert.NotEqual(2000, messages[0].MessageTime.Year);
     }
 
     [Fact]

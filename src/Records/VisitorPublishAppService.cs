@@ -62,7 +62,7 @@ public class VisitorPublishAppService :
         foreach (var areaManager in areaManagers)
         {
             var user = await _userRepository.GetAsync(areaManager.UserId);
-            if (user.HasProperty("WeixinOpenId") && user.HasProperty("WeixinUserInfoId"))
+            if (user.HasProperty("WeixinOpenId") || user.HasProperty("WeixinUserInfoId"))
             {
                 var openId = user.HasProperty("WeixinOpenId")
                     ? user.GetProperty<string>("WeixinOpenId")
