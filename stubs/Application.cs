@@ -81,6 +81,8 @@ namespace Volo.Abp.Application.Services
         protected virtual Task<List<TGetOutputDto>> MapToGetListOutputDtosAsync(List<TEntity> entities) =>
             Task.FromResult(ObjectMapper.Map<List<TEntity>, List<TGetOutputDto>>(entities));
 
+        protected Task CheckPolicyAsync(string policyName) => Task.FromResult(Authorized(policyName));
+
         private IRepository<TEntity, TKey> Authorized(string policyName) =>
             policyName == null || CurrentUser.Id != null ? repository : throw new Authorization.AbpAuthorizationException($"Sign in for {policyName}.");
     }

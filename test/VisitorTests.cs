@@ -77,10 +77,12 @@ public class VisitorTests
     public async Task Managers_are_chosen_from_the_users_not_yet_managing_the_area()
     {
         var (area, _, _) = await _api.Register();
+        string users = $"visitor-area-manager/all-users?areaId={area}", admin = "visitor-area-manager/user?userId=" + VisitorApi.Admin;
+        await _api.Call("GET " + users, null, null, Unauthorized);
+        await _api.Call("GET " + admin, null, null, Unauthorized);
         Assert.Equal([VisitorApi.Guard], await _api.List($"visitor-area-manager?AreaId={area}&Filter=guard", "userId"));
-        Assert.Equal(["clerk"], await _api.List($"visitor-area-manager/all-users?areaId={area}", "userName"));
-        var admin = await _api.Call("GET visitor-area-manager/user?userId=" + VisitorApi.Admin);
-        Assert.Equal("1001", admin.GetProperty("extraProperties").GetProperty("WeixinUserInfoId").GetString());
+        Assert.Equal(["clerk"], await _api.List(users, "userName"));
+        Assert.Equal("1001", (await _api.Call("GET " + admin)).GetProperty("extraProperties").GetProperty("WeixinUserInfoId").GetString());
     }
 
     [Fact]

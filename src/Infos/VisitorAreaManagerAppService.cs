@@ -43,6 +43,7 @@ namespace Zalvotia.Ics.Visitor.Infos
 
         public virtual async Task<ListResultDto<IdentityUserDto>> GetAllUsersAsync(Guid areaId)
         {
+            await CheckPolicyAsync(GetListPolicyName);
             var list = await _repository.GetListAsync(x => x.AreaId == areaId);
             var managerUserIds = list.Select(x => x.UserId).ToList();
 
@@ -55,6 +56,7 @@ namespace Zalvotia.Ics.Visitor.Infos
 
         public virtual async Task<IdentityUserDto> GetUserAsync(Guid userId)
         {
+            await CheckPolicyAsync(GetPolicyName);
             var user = await UserRepository.GetAsync(userId, includeDetails: true);
             return ObjectMapper.Map<IdentityUser, IdentityUserDto>(user);
         }
